@@ -1,0 +1,24 @@
+using Telviro.Ej.EjPrinter.Protocol.Utils;
+
+namespace Telviro.Ej.EjPrinter.Protocol.ProtocolMsg
+{
+    public class CProMsgSerial_Req: CProMsgBaseNormal_Req
+    {
+        /// <summary>
+        /// The serial request has no body; only the "LP" code is sent.
+        /// </summary>
+        public CProMsgSerial_Req() :
+            base("LP", true)
+        {
+        }
+
+        protected override void ComposeFrame_Content()
+        {
+        }
+
+        protected override CProMsgBase_Resp CreateResponseInternal(CProtocolBytesList i_lstResponseBytes)
+        {
+            return new CProMsgSerial_Resp(i_lstResponseBytes);
+        }
+    }
+}
