@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Collections.Generic;
 using System.IO.Ports;
 
@@ -29,7 +30,7 @@ namespace Telviro.Ej.EjPrinter
         public CEjPrinter()
         {
             //Create Log File
-            String sLogDirectory = Directory.GetCurrentDirectory() + "\\Log";
+            String sLogDirectory = Path.Combine(Directory.GetCurrentDirectory(), "Log");
             // The log folder sits under the process working directory, not the executable's
             // folder, so it moves if the working directory changes.
             if (!Directory.Exists(sLogDirectory))
@@ -270,7 +271,16 @@ namespace Telviro.Ej.EjPrinter
         {
             // Every private command method dereferences the connection object without a null
             // check, so it must be called only after a connection was initialised.
-            IAsyncResult oAsyncResult = m_oProtocolRS.p_delReadModel.BeginInvoke(out o_sModel, out o_eResponseCode, out o_sDescription, null, null);
+            CProtocolRS.DReadModel delReadModel = m_oProtocolRS.p_delReadModel;
+            // The delegate runs on a task into locals; the out values keep their defaults unless
+            // the task completes in time.
+            String sModel = null;
+            CDefs_EjPrinter.EResponseCode eResponseCode = CDefs_EjPrinter.EResponseCode.eOK;
+            String sDescription = null;
+            o_sModel = sModel;
+            o_eResponseCode = eResponseCode;
+            o_sDescription = sDescription;
+            Task<CDefs_EjPrinter.EResultCode> oAsyncResult = Task.Run(() => delReadModel(out sModel, out eResponseCode, out sDescription));
             Int32 nStatus;
             // A false result means the wait itself threw, for example on a disposed handle; the
             // device call may still be running.
@@ -286,9 +296,12 @@ namespace Telviro.Ej.EjPrinter
                 return CDefs_EjPrinter.EResultCode.eExecutionTimeout;
             }
 
-            // On the timeout and stop paths EndInvoke is never called, so the out values keep
-            // whatever BeginInvoke left in them.
-            return m_oProtocolRS.p_delReadModel.EndInvoke(out o_sModel, out o_eResponseCode, out o_sDescription, oAsyncResult);
+            // On the timeout and stop paths the task's values are never copied, so the out values
+            // keep their defaults.
+            o_sModel = sModel;
+            o_eResponseCode = eResponseCode;
+            o_sDescription = sDescription;
+            return oAsyncResult.Result;
         }
 
         /// <summary>
@@ -307,7 +320,16 @@ namespace Telviro.Ej.EjPrinter
         {
             // The write time is nullable; it stays null when the device's date text cannot be
             // parsed.
-            IAsyncResult oAsyncResult = m_oProtocolRS.p_delGetPrinterSerial.BeginInvoke(out o_sSerial, out o_tmWriteTime, out o_eResponseCode, out o_sDescription, null, null);
+            CProtocolRS.DGetPrinterSerial delGetPrinterSerial = m_oProtocolRS.p_delGetPrinterSerial;
+            String sSerial = null;
+            DateTime? tmWriteTime = null;
+            CDefs_EjPrinter.EResponseCode eResponseCode = CDefs_EjPrinter.EResponseCode.eOK;
+            String sDescription = null;
+            o_sSerial = sSerial;
+            o_tmWriteTime = tmWriteTime;
+            o_eResponseCode = eResponseCode;
+            o_sDescription = sDescription;
+            Task<CDefs_EjPrinter.EResultCode> oAsyncResult = Task.Run(() => delGetPrinterSerial(out sSerial, out tmWriteTime, out eResponseCode, out sDescription));
             Int32 nStatus;
             if (!WaitAnyPrv(i_oStopEvent, oAsyncResult, out nStatus))
             {
@@ -319,7 +341,11 @@ namespace Telviro.Ej.EjPrinter
                 return CDefs_EjPrinter.EResultCode.eExecutionTimeout;
             }
 
-            return m_oProtocolRS.p_delGetPrinterSerial.EndInvoke(out o_sSerial, out o_tmWriteTime, out o_eResponseCode, out o_sDescription, oAsyncResult);
+            o_sSerial = sSerial;
+            o_tmWriteTime = tmWriteTime;
+            o_eResponseCode = eResponseCode;
+            o_sDescription = sDescription;
+            return oAsyncResult.Result;
         }
 
         /// <summary>
@@ -340,7 +366,14 @@ namespace Telviro.Ej.EjPrinter
         {
             // The journal checksum is passed before the flash checksum, which is the reverse of
             // the order they appear in the log.
-            IAsyncResult oAsyncResult = m_oProtocolRS.p_delVerifyChecksum.BeginInvoke(i_eSHAType, i_sDES_SHA, i_sSHA, out o_bChecksumOK, out o_eResponseCode, out o_sDescription, null, null);
+            CProtocolRS.DVerifyChecksum delVerifyChecksum = m_oProtocolRS.p_delVerifyChecksum;
+            bool bChecksumOK = false;
+            CDefs_EjPrinter.EResponseCode eResponseCode = CDefs_EjPrinter.EResponseCode.eOK;
+            String sDescription = null;
+            o_bChecksumOK = bChecksumOK;
+            o_eResponseCode = eResponseCode;
+            o_sDescription = sDescription;
+            Task<CDefs_EjPrinter.EResultCode> oAsyncResult = Task.Run(() => delVerifyChecksum(i_eSHAType, i_sDES_SHA, i_sSHA, out bChecksumOK, out eResponseCode, out sDescription));
             Int32 nStatus;
             if (!WaitAnyPrv(i_oStopEvent, oAsyncResult, out nStatus))
             {
@@ -352,7 +385,10 @@ namespace Telviro.Ej.EjPrinter
                 return CDefs_EjPrinter.EResultCode.eExecutionTimeout;
             }
 
-            return m_oProtocolRS.p_delVerifyChecksum.EndInvoke(out o_bChecksumOK, out o_eResponseCode, out o_sDescription, oAsyncResult);
+            o_bChecksumOK = bChecksumOK;
+            o_eResponseCode = eResponseCode;
+            o_sDescription = sDescription;
+            return oAsyncResult.Result;
         }
 
         /// <summary>
@@ -371,8 +407,14 @@ namespace Telviro.Ej.EjPrinter
             out CDefs_EjPrinter.EResponseCode o_eResponseCode, out string o_sDescription)
         {
             // The day number goes to the device as given; it is not range-checked here.
-            IAsyncResult oAsyncResult = m_oProtocolRS.p_delVerifyDayChecksum.BeginInvoke(i_nDayNumber, i_sSHA, out o_bChecksumOK, out o_eResponseCode, out o_sDescription, 
-                    null, null);
+            CProtocolRS.DVerifyDayChecksum delVerifyDayChecksum = m_oProtocolRS.p_delVerifyDayChecksum;
+            bool bChecksumOK = false;
+            CDefs_EjPrinter.EResponseCode eResponseCode = CDefs_EjPrinter.EResponseCode.eOK;
+            String sDescription = null;
+            o_bChecksumOK = bChecksumOK;
+            o_eResponseCode = eResponseCode;
+            o_sDescription = sDescription;
+            Task<CDefs_EjPrinter.EResultCode> oAsyncResult = Task.Run(() => delVerifyDayChecksum(i_nDayNumber, i_sSHA, out bChecksumOK, out eResponseCode, out sDescription));
             Int32 nStatus;
             if (!WaitAnyPrv(i_oStopEvent, oAsyncResult, out nStatus))
             {
@@ -384,8 +426,10 @@ namespace Telviro.Ej.EjPrinter
                 return CDefs_EjPrinter.EResultCode.eExecutionTimeout;
             }
 
-            return m_oProtocolRS.p_delVerifyDayChecksum.EndInvoke(out o_bChecksumOK, out o_eResponseCode, out o_sDescription, 
-                    oAsyncResult);
+            o_bChecksumOK = bChecksumOK;
+            o_eResponseCode = eResponseCode;
+            o_sDescription = sDescription;
+            return oAsyncResult.Result;
         }
 
         /// <summary>
@@ -405,8 +449,23 @@ namespace Telviro.Ej.EjPrinter
         private CDefs_EjPrinter.EResultCode PrinterDetectionPrv(WaitHandle i_oStopEvent, out String o_sCodeName, out String o_sCountry, out String o_sVersionId,
                                     out String o_sVersion, out String o_sInternalState, out CDefs_EjPrinter.EResponseCode o_eResponseCode, out string o_sDescription)
         {         
-            IAsyncResult oAsyncResult = m_oProtocolRS.p_delPrinterDetect.BeginInvoke(out o_sCodeName, out o_sCountry, out o_sVersionId,
-                out o_sVersion, out o_sInternalState, out o_eResponseCode, out o_sDescription, null, null);
+            CProtocolRS.DPrinterDetect delPrinterDetect = m_oProtocolRS.p_delPrinterDetect;
+            String sCodeName = null;
+            String sCountry = null;
+            String sVersionId = null;
+            String sVersion = null;
+            String sInternalState = null;
+            CDefs_EjPrinter.EResponseCode eResponseCode = CDefs_EjPrinter.EResponseCode.eOK;
+            String sDescription = null;
+            o_sCodeName = sCodeName;
+            o_sCountry = sCountry;
+            o_sVersionId = sVersionId;
+            o_sVersion = sVersion;
+            o_sInternalState = sInternalState;
+            o_eResponseCode = eResponseCode;
+            o_sDescription = sDescription;
+            Task<CDefs_EjPrinter.EResultCode> oAsyncResult = Task.Run(() => delPrinterDetect(out sCodeName, out sCountry, out sVersionId,
+                out sVersion, out sInternalState, out eResponseCode, out sDescription));
             Int32 nStatus;
             if (!WaitAnyPrv(i_oStopEvent, oAsyncResult, out nStatus))
             {
@@ -418,8 +477,14 @@ namespace Telviro.Ej.EjPrinter
                 return CDefs_EjPrinter.EResultCode.eExecutionTimeout;
             }
 
-            return m_oProtocolRS.p_delPrinterDetect.EndInvoke(out o_sCodeName, out o_sCountry, out o_sVersionId, out o_sVersion, out o_sInternalState,
-                out o_eResponseCode, out o_sDescription, oAsyncResult);
+            o_sCodeName = sCodeName;
+            o_sCountry = sCountry;
+            o_sVersionId = sVersionId;
+            o_sVersion = sVersion;
+            o_sInternalState = sInternalState;
+            o_eResponseCode = eResponseCode;
+            o_sDescription = sDescription;
+            return oAsyncResult.Result;
         }
 
         /// <summary>

@@ -74,10 +74,10 @@ namespace Telviro.Ej.EjPrinter.Protocol {
 				m_oCurrentRequest = null;
 
 			var btMessage = i_oMsg.p_lstBytes.ToArray();
-			m_oSerialPort.Write(btMessage, 0, btMessage.Length);
-			// Set after writing, so bytes arriving before this line are discarded by
-			// OnDataReceived as unsolicited.
+			// Set before writing, so a reply that arrives at once is matched to this request and
+			// not discarded by OnDataReceived as unsolicited.
 			m_oCurrentRequest = i_oMsg;
+			m_oSerialPort.Write(btMessage, 0, btMessage.Length);
 			LogCommunication(i_oMsg, EComDirection.eOUT);
 		}
 		/// <summary>

@@ -22,7 +22,7 @@ namespace Telviro.Ej.EjPrinter.Protocol.ProtocolMsg
         protected override void ComposeFrame_Additional()
         {
             AddNextBytes(m_nDayNumber);
-            AddNextByte(LF);
+            AddNextByte(CDefs_Protocol.def_btLF);
         }
 
         protected override CProMsgBase_Resp CreateResponseInternal(CProtocolBytesList i_lstResponseBytes)
