@@ -165,23 +165,17 @@ namespace Telviro.Ej.EjPrinterDevice
         {
             String[] sParts = i_sRest.Split('\n');
             String sKey;
-            bool bMatch;
             if (sParts.Length == 3 && sParts[0] == "")
-            {
                 sKey = "checksum." + i_cType;
-                bMatch = m_dicData.ContainsKey(sKey) && (sParts[1] == m_dicData[sKey]) && (sParts[2] == m_dicData[sKey]);
-            }
             else if (sParts.Length == 2)
-            {
                 sKey = "day." + sParts[0];
-                bMatch = m_dicData.ContainsKey(sKey) && (sParts[1] == m_dicData[sKey]);
-            }
             else
-            {
                 return;
-            }
 
-            byte btStatus = !m_dicData.ContainsKey(sKey) ? def_btNoRecord : (bMatch ? def_btACK : def_btNAK);
+            // Every checksum sent (the parts after the first) must equal the one in the file.
+            String sExpected;
+            byte btStatus = !m_dicData.TryGetValue(sKey, out sExpected) ? def_btNoRecord :
+                            (Array.TrueForAll(sParts[1..], sSent => sSent == sExpected) ? def_btACK : def_btNAK);
             m_oSerialPort.Write(new byte[] { btStatus }, 0, 1);
         }
 
