@@ -161,18 +161,18 @@ namespace Telviro.Ej.EjPrinter.Protocol
                 return CDefs_EjPrinter.EResultCode.eOK;
             }
 
-            // Close is called only on an open port, but Dispose always runs, so a port that failed
-            // to open is still released.
-            if (m_oSerialPort.p_bIsOpen)
-            {
-                m_oSerialPort.Close();
-            }
-
             try
             {
+                // Close is called only on an open port; Dispose runs after it either way, so a
+                // port that failed to open is still released.
+                if (m_oSerialPort.p_bIsOpen)
+                {
+                    m_oSerialPort.Close();
+                }
+
                 m_oSerialPort.Dispose();
-                // Cleared only after Dispose succeeds; if Dispose throws, the field keeps the old
-                // object and a later Close retries it.
+                // Cleared only after Close and Dispose succeed; if either throws, the field keeps
+                // the old object and a later Close retries it.
                 m_oSerialPort = null;
             }
             catch (Exception oEx)

@@ -81,14 +81,19 @@ namespace Telviro.Ej.EjPrinter.Protocol {
 			LogCommunication(i_oMsg, EComDirection.eOUT);
 		}
 		/// <summary>
-		/// Polls every 100 ms until OnDataReceived marks a valid reply; there is no timeout, so it
-		/// blocks until one arrives.
+		/// Polls every 100 ms until OnDataReceived marks a valid reply; there is no timeout of its
+		/// own. It gives up with null once a later Write replaces its request or the port closes,
+		/// so a read the caller stopped waiting for takes no later reply.
 		/// </summary>
 		public CProMsgBase_Resp Read() {
+			CProMsgBase_Req oRequest = m_oCurrentRequest;
 			try {
 				do {
 					Thread.Sleep(100);
-				} while (!m_bIsResponseCompleted);
+				} while (!m_bIsResponseCompleted && m_oCurrentRequest == oRequest && m_oSerialPort.IsOpen);
+
+				if (!m_bIsResponseCompleted || m_oCurrentRequest != oRequest)
+					return null;
 
 				CProMsgBase_Resp eResponse = m_oCurrentRequest.p_oResponseMsg;
 				CUfxAssert.IsNotNull(eResponse);
@@ -102,12 +107,14 @@ namespace Telviro.Ej.EjPrinter.Protocol {
 				throw new CProtocolException(ex, "IDS_CreateResponseException", ex.Message);
 			}
 			finally {
-				// Always resets state and drops unread input, so the next Write starts with an
-				// empty buffer even after a failure.
-				m_bIsResponseCompleted = false;
-				m_oCurrentRequest = null;
-				if (m_oSerialPort != null && m_oSerialPort.IsOpen)
-					m_oSerialPort.DiscardInBuffer();
+				// Resets state and drops unread input, so the next Write starts with an empty buffer
+				// even after a failure; a request already replaced is left to its own Read.
+				if (m_oCurrentRequest == oRequest) {
+					m_bIsResponseCompleted = false;
+					m_oCurrentRequest = null;
+					if (m_oSerialPort != null && m_oSerialPort.IsOpen)
+						m_oSerialPort.DiscardInBuffer();
+				}
 			}
 		}
 
@@ -149,10 +156,12 @@ namespace Telviro.Ej.EjPrinter.Protocol {
 		/// </summary>
 		private void OnDataReceived(object i_oSender, SerialDataReceivedEventArgs i_oArgs) {
 			byte[] btBytes = ReadData_Prv();
+			// Read once, since Read's finally may clear the field on another thread meanwhile.
+			CProMsgBase_Req oRequest = m_oCurrentRequest;
 
 			// Input with no pending request is thrown away, including any partial reply collected
 			// so far.
-			if (m_oCurrentRequest == null) {
+			if (oRequest == null) {
 				m_lstResponseBytes = null;
 				return;
 			}
@@ -163,7 +172,7 @@ namespace Telviro.Ej.EjPrinter.Protocol {
 			m_lstResponseBytes.AddRange(btBytes);
 			// Reparses the whole collected buffer on every chunk, since a reply may arrive split
 			// over several events.
-			if (m_oCurrentRequest.CreateResponse(m_lstResponseBytes))
+			if (oRequest.CreateResponse(m_lstResponseBytes))
 			{
 				m_bIsResponseCompleted = true;
 				m_lstResponseBytes = null;

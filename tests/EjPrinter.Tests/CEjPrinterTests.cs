@@ -5,6 +5,7 @@ using System.IO.Ports;
 using System.Linq;
 using System.Threading;
 using Telviro.Ej.EjPrinter.Defs_EjPrinter;
+using Telviro.Ej.EjPrinterDevice;
 using Telviro.Ej.EjViewerCommon.Defs_EjCommon;
 using Xunit;
 
@@ -159,7 +160,7 @@ namespace Telviro.Ej.EjPrinter.Tests
         }
 
         [Fact]
-        public void ACallWithNoReply_TimesOutOrStopsAtOnce()
+        public void ACallWithNoReply_TimesOutOrStopsAtOnceAndLeavesLaterRepliesToLaterCalls()
         {
             using (CEjPrinter oPrinter = new CEjPrinter())
             {
@@ -173,6 +174,15 @@ namespace Telviro.Ej.EjPrinter.Tests
                 oWatch.Restart();
                 Assert.Equal(CDefs_EjPrinter.EResultCode.eExecutionTimeout, oPrinter.GetPrinterModel(m_oStopEvent, out sModel, out m_eResponseCode, out m_sDescription));
                 Assert.InRange(oWatch.ElapsedMilliseconds, 0, 750);
+
+                // The printer answers from now on: no call that was given up takes a later reply.
+                m_oStopEvent.Reset();
+                using (CEjPrinterDevice oDevice = new CEjPrinterDevice(m_oLines.m_sSilentFarEnd, m_oLines.m_sDataFile))
+                {
+                    new Thread(oDevice.Run) { IsBackground = true }.Start();
+                    for (int nCall = 0; nCall < 4; nCall++)
+                        Assert.Equal(CDefs_EjPrinter.EResultCode.eOK, oPrinter.GetPrinterModel(m_oStopEvent, out sModel, out m_eResponseCode, out m_sDescription));
+                }
             }
         }
     }

@@ -19,6 +19,8 @@ namespace Telviro.Ej.EjPrinter.Tests
 
         public readonly String m_sPrinterPort;
         public readonly String m_sSilentPort;
+        public readonly String m_sSilentFarEnd;
+        public readonly String m_sDataFile;
 
         private readonly String m_sDirectory = Directory.CreateTempSubdirectory("ejprinter").FullName;
         private readonly List<Process> m_lstSocat = new List<Process>();
@@ -26,14 +28,15 @@ namespace Telviro.Ej.EjPrinter.Tests
 
         public CPrinterLineFixture()
         {
-            String sDataFile = Path.Combine(m_sDirectory, "printer.dat");
-            File.WriteAllLines(sDataFile, new String[] { "codename=EJTP", "country=SI", "versionid=0142", "version=1.4.2", "state=ready",
+            m_sDataFile = Path.Combine(m_sDirectory, "printer.dat");
+            File.WriteAllLines(m_sDataFile, new String[] { "codename=EJTP", "country=SI", "versionid=0142", "version=1.4.2", "state=ready",
                 "serial=11AAA000000", "writetime=12:54:1505.11.2014", "model=EJTP-80",
                 "checksum.r=" + def_sRipe, "checksum.s=" + def_sSha256, "day.3=" + def_sDay3 });
 
             m_sPrinterPort = MakeLinePair("ttyEJ");
             m_sSilentPort = MakeLinePair("ttyIdle");
-            m_oDevice = new CEjPrinterDevice(Path.Combine(m_sDirectory, "ttyEJ0"), sDataFile);
+            m_sSilentFarEnd = Path.Combine(m_sDirectory, "ttyIdle0");
+            m_oDevice = new CEjPrinterDevice(Path.Combine(m_sDirectory, "ttyEJ0"), m_sDataFile);
             new Thread(m_oDevice.Run) { IsBackground = true }.Start();
         }
 
