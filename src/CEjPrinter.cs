@@ -49,7 +49,7 @@ namespace Telviro.Ej.EjPrinter
 
             // Logging starts here, before any connection exists, so the public methods can log
             // even when no port was ever opened.
-            m_oPrinterLog = new CDevLog("EjPrinterLog", true, ( Int32 )0, ( Int32 )10, new CResourceManager_EjPrinter());
+            m_oPrinterLog = new CDevLog("EjPrinterLog", true, 0, 10, new CResourceManager_EjPrinter());
         }
 
         /****************************** Function Section ***************************/
@@ -92,7 +92,7 @@ namespace Telviro.Ej.EjPrinter
                                                             i_eStopBits, i_eHandShake, i_nWriteTimeout, i_nReadTimeout);
             // The log arguments must follow the placeholder order of the resource string named
             // here; reordering them garbles the log text.
-            m_oPrinterLog.Log(( Int32 )1, true, "IDS_PrinterCmd_InitConnectionLog", sPortConfig, eResult, o_eResponseCode, o_sDescription);
+            m_oPrinterLog.Log(1, true, "IDS_PrinterCmd_InitConnectionLog", sPortConfig, eResult, o_eResponseCode, o_sDescription);
 
             return eResult;
         }
@@ -109,7 +109,7 @@ namespace Telviro.Ej.EjPrinter
         {
             // Closing when no connection was ever made still returns OK and is still logged.
             CDefs_EjPrinter.EResultCode eResult = CloseConnectionPrv(out o_eResponseCode, out o_sDescription);
-            m_oPrinterLog.Log(( Int32 )1, true, "IDS_PrinterCmd_CloseConnectionLog", eResult, o_eResponseCode, o_sDescription);
+            m_oPrinterLog.Log(1, true, "IDS_PrinterCmd_CloseConnectionLog", eResult, o_eResponseCode, o_sDescription);
 
             return eResult;
         }
@@ -135,7 +135,7 @@ namespace Telviro.Ej.EjPrinter
 
             // Argument order must match the resource string, which expects type, then flash value,
             // then journal value, then outcome.
-            m_oPrinterLog.Log(( Int32 )1, true, "IDS_PrinterCmd_VerifyCheksumLog",  i_eSHAType, i_sSHA, i_sDES_SHA, o_bChecksumOK, eResult, o_eResponseCode, o_sDescription);
+            m_oPrinterLog.Log(1, true, "IDS_PrinterCmd_VerifyCheksumLog",  i_eSHAType, i_sSHA, i_sDES_SHA, o_bChecksumOK, eResult, o_eResponseCode, o_sDescription);
             return eResult;
         }
 
@@ -159,7 +159,7 @@ namespace Telviro.Ej.EjPrinter
 
             // Argument order must match the resource string placeholders for day number, hash,
             // outcome, result, response and description.
-            m_oPrinterLog.Log( ( Int32 )1, true, "IDS_PrinterCmd_VerifyDayCheksumLog", i_nDayNumber, i_sSHA, o_bChecksumOK, eResult, o_eResponseCode, o_sDescription);
+            m_oPrinterLog.Log(1, true, "IDS_PrinterCmd_VerifyDayCheksumLog", i_nDayNumber, i_sSHA, o_bChecksumOK, eResult, o_eResponseCode, o_sDescription);
             return eResult;
         }
 
@@ -184,7 +184,7 @@ namespace Telviro.Ej.EjPrinter
                                                                          out o_sInternalState, out o_eResponseCode, out o_sDescription);
             // Only the result and status are logged; the detected identity strings are not written
             // to the log.
-            m_oPrinterLog.Log(( Int32 )1, true, "IDS_PrinterCmd_PrinterDetectionLog", eResult, o_eResponseCode, o_sDescription);
+            m_oPrinterLog.Log(1, true, "IDS_PrinterCmd_PrinterDetectionLog", eResult, o_eResponseCode, o_sDescription);
             return eResult;
         }
 
@@ -204,7 +204,7 @@ namespace Telviro.Ej.EjPrinter
             CDefs_EjPrinter.EResultCode eResult = GetPrinterSerialPrv(i_oStopEvent, out o_sSerial, out o_tmWriteTime,
                 out o_eResponseCode, out o_sDescription);
 
-            m_oPrinterLog.Log(( Int32 )1, true, "IDS_PrinterCmd_ReadSerialLog", o_sSerial, eResult, o_eResponseCode, o_sDescription);
+            m_oPrinterLog.Log(1, true, "IDS_PrinterCmd_ReadSerialLog", o_sSerial, eResult, o_eResponseCode, o_sDescription);
 
             return eResult;
         }
@@ -223,7 +223,7 @@ namespace Telviro.Ej.EjPrinter
                             out CDefs_EjPrinter.EResponseCode o_eResponseCode, out string o_sDescription)
         {
             CDefs_EjPrinter.EResultCode eResult = GetPrinterModelPrv(i_oStopEvent, out o_sModel, out o_eResponseCode, out o_sDescription);
-            m_oPrinterLog.Log(( Int32 )1, true, "IDS_PrinterCmd_ReadModelLog", o_sModel, eResult, o_eResponseCode, o_sDescription);
+            m_oPrinterLog.Log(1, true, "IDS_PrinterCmd_ReadModelLog", o_sModel, eResult, o_eResponseCode, o_sDescription);
             return eResult;
         }
 
@@ -532,23 +532,23 @@ namespace Telviro.Ej.EjPrinter
         /// <summary>
         /// Close Connection with Device.
         /// </summary>
-        /// <param name="o_nResponseCode">Status response code from device.</param>
+        /// <param name="o_eResponseCode">Status response code from device.</param>
         /// <param name="o_sDescription">Status text returned from device.</param>
         /// <returns>
         /// Result code.
         /// </returns>
-        private CDefs_EjPrinter.EResultCode CloseConnectionPrv(out CDefs_EjPrinter.EResponseCode o_nResponseCode, out string o_sDescription)
+        private CDefs_EjPrinter.EResultCode CloseConnectionPrv(out CDefs_EjPrinter.EResponseCode o_eResponseCode, out string o_sDescription)
         {
             // No connection object means nothing to close, so this counts as success with an empty
             // description.
             if (m_oProtocolRS == null)
             {
-                o_nResponseCode = CDefs_EjPrinter.EResponseCode.eOK;
+                o_eResponseCode = CDefs_EjPrinter.EResponseCode.eOK;
                 o_sDescription = "";
                 return CDefs_EjPrinter.EResultCode.eOK;
             }
 
-            return m_oProtocolRS.Close(out o_nResponseCode, out o_sDescription);
+            return m_oProtocolRS.Close(out o_eResponseCode, out o_sDescription);
         }
 
         /// <summary>
