@@ -11,7 +11,7 @@ namespace Telviro.Ej.EjPrinter.Protocol.ProtocolMsg
         /// An empty property name fails the assertion, since the request body would carry nothing.
         /// </summary>
         protected CProMsgBaseGetProperty_Req(string i_sProperty) :
-            base("Lc", true)
+            base(CDefs_Protocol.CMessageType.def_sProperty, true)
         {
             CUfxAssert.StringNotEmpty(i_sProperty);
             m_sProperty = i_sProperty;

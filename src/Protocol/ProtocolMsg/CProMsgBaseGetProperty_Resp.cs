@@ -14,7 +14,7 @@ namespace Telviro.Ej.EjPrinter.Protocol.ProtocolMsg
         protected abstract bool CTor_ValidateAndInit_ReadPropertyData();
 
         protected CProMsgBaseGetProperty_Resp(string i_sProperty, CProtocolBytesList i_lstBytes)
-            : base("Lc", i_lstBytes)
+            : base(CDefs_Protocol.CMessageType.def_sProperty, i_lstBytes)
         {
             m_sProperty = i_sProperty;
         }

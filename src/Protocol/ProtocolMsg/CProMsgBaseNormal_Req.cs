@@ -8,15 +8,15 @@ namespace Telviro.Ej.EjPrinter.Protocol.ProtocolMsg
 
         protected override void ComposeFrame_StartFrame()
         {
-            // Every normal request opens with the control bytes 27, 128 and closes with 27, 131.
-            AddNextByte(27);
-            AddNextByte(128);
+            // Every normal request opens with ESC MFB and closes with ESC MFE.
+            AddNextByte(CDefs_Protocol.def_btESC);
+            AddNextByte(CDefs_Protocol.def_btMFB);
         }
 
         protected override void ComposeFrame_EndFrame()
         {
-            AddNextByte(27);
-            AddNextByte(131);
+            AddNextByte(CDefs_Protocol.def_btESC);
+            AddNextByte(CDefs_Protocol.def_btMFE);
         }
     }
 }

@@ -23,7 +23,7 @@ namespace Telviro.Ej.EjPrinter.Protocol.ProtocolMsg
         {
             get
             {
-                return (m_btStatus == 6);
+                return (m_btStatus == CDefs_Protocol.def_btACK);
             }
         }
 
@@ -42,9 +42,9 @@ namespace Telviro.Ej.EjPrinter.Protocol.ProtocolMsg
             // This byte is kept even if the check below rejects it.
             m_btStatus = i_lstBytes[0];
 
-            // Only these three status bytes are accepted. Of them, only 6 makes p_bSuccess true.
-            return ((m_btStatus == 6) || 
-                    (m_btStatus == 21) ||
+            // Only these three status bytes are accepted. Of them, only ACK makes p_bSuccess true.
+            return ((m_btStatus == CDefs_Protocol.def_btACK) || 
+                    (m_btStatus == CDefs_Protocol.def_btNAK) ||
                     (m_btStatus == 163));
         }
     }

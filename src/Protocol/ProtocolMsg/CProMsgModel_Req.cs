@@ -9,7 +9,7 @@ namespace Telviro.Ej.EjPrinter.Protocol.ProtocolMsg
         /// The property name must match the one the model response expects.
         /// </summary>
         public CProMsgModel_Req():
-            base("software.product")
+            base(CDefs_Protocol.CPrintoutProperty.def_sModel)
         {
         }
 

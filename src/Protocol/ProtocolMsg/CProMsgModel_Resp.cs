@@ -5,7 +5,7 @@ namespace Telviro.Ej.EjPrinter.Protocol.ProtocolMsg
     public class CProMsgModel_Resp : CProMsgBaseGetProperty_Resp
     {
         public CProMsgModel_Resp(CProtocolBytesList i_lstBytes)
-            : base("software.product", i_lstBytes)
+            : base(CDefs_Protocol.CPrintoutProperty.def_sModel, i_lstBytes)
         {
         }
 

@@ -6,7 +6,7 @@ namespace Telviro.Ej.EjPrinter.Protocol.ProtocolMsg {
 	/// </summary>
 	public class CProMsgPrinterDetect_Req : CProMsgBaseSimple_Req {
 		public CProMsgPrinterDetect_Req() :
-			base("+v", true)
+			base(CDefs_Protocol.CMessageType.def_sVersion, true)
 		{
 		}
 

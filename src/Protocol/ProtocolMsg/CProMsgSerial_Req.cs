@@ -8,7 +8,7 @@ namespace Telviro.Ej.EjPrinter.Protocol.ProtocolMsg
         /// The serial request has no body; only the "LP" code is sent.
         /// </summary>
         public CProMsgSerial_Req() :
-            base("LP", true)
+            base(CDefs_Protocol.CMessageType.def_sSerial, true)
         {
         }
 

@@ -7,7 +7,7 @@ namespace Telviro.Ej.EjPrinter.Protocol.ProtocolMsg
     public class CProMsgSerial_Resp : CProMsgBaseRead_Resp
     {
         public CProMsgSerial_Resp(CProtocolBytesList i_lstBytes)
-            : base("LP", i_lstBytes)
+            : base(CDefs_Protocol.CMessageType.def_sSerial, i_lstBytes)
         {
         }
 

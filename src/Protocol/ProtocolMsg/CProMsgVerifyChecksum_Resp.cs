@@ -8,7 +8,7 @@ namespace Telviro.Ej.EjPrinter.Protocol.ProtocolMsg
         /// The verify checksum reply is matched by the "l" code and only a status is read.
         /// </summary>
         public CProMsgVerifyChecksum_Resp(CProtocolBytesList i_lstBytes)
-            : base("l", i_lstBytes)
+            : base(CDefs_Protocol.CMessageType.def_sVerifyChecksum, i_lstBytes)
         {
         }
     }

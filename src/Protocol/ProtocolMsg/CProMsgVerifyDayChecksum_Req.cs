@@ -11,7 +11,7 @@ namespace Telviro.Ej.EjPrinter.Protocol.ProtocolMsg
         /// 's' selects the day checksum form of the verify request.
         /// </summary>
         public CProMsgVerifyDayChecksum_Req(Int32 i_nDayNumber, string i_sSHA) :
-            base('s', i_sSHA)
+            base(CDefs_Protocol.def_cVerifyDayChecksum, i_sSHA)
         {
             m_nDayNumber = i_nDayNumber;
         }
