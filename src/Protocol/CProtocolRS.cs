@@ -430,10 +430,7 @@ namespace Telviro.Ej.EjPrinter.Protocol
             // timeout.
             if (!i_oMsg.p_bWaitForResponse) return null;
 
-            CProMsgBase_Resp oResp = m_oSerialPort.Read();
-            if (oResp != null) return oResp;
-            
-            return null;
+            return m_oSerialPort.Read();
         }
 
         #endregion

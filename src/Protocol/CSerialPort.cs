@@ -95,9 +95,9 @@ namespace Telviro.Ej.EjPrinter.Protocol {
 				if (!m_bIsResponseCompleted || m_oCurrentRequest != oRequest)
 					return null;
 
-				CProMsgBase_Resp eResponse = m_oCurrentRequest.p_oResponseMsg;
-				CUfxAssert.IsNotNull(eResponse);
-				LogCommunication(eResponse, EComDirection.eIN);
+				CProMsgBase_Resp oResponse = m_oCurrentRequest.p_oResponseMsg;
+				CUfxAssert.IsNotNull(oResponse);
+				LogCommunication(oResponse, EComDirection.eIN);
 
 				CUfxAssert.IsNotNull(m_oCurrentRequest);
 				return m_oCurrentRequest.p_oResponseMsg;

@@ -37,9 +37,9 @@ namespace Telviro.Ej.EjPrinter.Protocol.ProtocolMsg {
 		/// earlier accepted reply in place, so the result is true once any valid reply was seen.
 		/// </summary>
 		public bool CreateResponse(CProtocolBytesList i_lstResponseBytes) {
-			CProMsgBase_Resp eResponseMsg = CreateResponseInternal(i_lstResponseBytes);
-			if (eResponseMsg != null && eResponseMsg.p_bResponseOK)
-				m_oResponseMsg = eResponseMsg;
+			CProMsgBase_Resp oResponseMsg = CreateResponseInternal(i_lstResponseBytes);
+			if (oResponseMsg != null && oResponseMsg.p_bResponseOK)
+				m_oResponseMsg = oResponseMsg;
 			return m_oResponseMsg != null;
 		}
 		protected abstract CProMsgBase_Resp CreateResponseInternal(CProtocolBytesList i_lstResponseBytes);
@@ -55,8 +55,7 @@ namespace Telviro.Ej.EjPrinter.Protocol.ProtocolMsg {
 			m_lstBytes.AddRange(i_btCollection);
 		}
 		protected void AddNextBytes(String i_sInput) {
-			var btBytes = Encoding.ASCII.GetBytes(i_sInput);
-			AddNextBytes(btBytes);
+			AddNextBytes(Encoding.ASCII.GetBytes(i_sInput));
 		}
 		/// <summary>
 		/// Numbers go out as decimal ASCII text, e.g. 42 becomes the two bytes '4','2'.

@@ -10,8 +10,8 @@ namespace Telviro.Ej.EjPrinter.Protocol.Utils
         {
         }
 
-        public CProtocolBytesList(IEnumerable<byte> i_eCollection)
-            : base(i_eCollection)
+        public CProtocolBytesList(IEnumerable<byte> i_btCollection)
+            : base(i_btCollection)
         {
         }
 
